@@ -64,9 +64,9 @@ public class EnemyDebuffs : MonoBehaviour
 
     public void ApplyBleed(float duration, float damagePerTick, float tickRate)
     {
-        // Bleed never stacks: a new application restarts the timer, but the stopped routine never
-        // runs its tail, so its increment of activeDebuffsCount is never undone.
-        if (bleedCoroutine != null) StopCoroutine(bleedCoroutine);
+        // Bleed never stacks: a new application restarts the timer. The stopped routine never runs
+        // its tail, so its increment of activeDebuffsCount is undone here.
+        if (bleedCoroutine != null) { StopCoroutine(bleedCoroutine); activeDebuffsCount--; }
         bleedCoroutine = StartCoroutine(BleedRoutine(duration, damagePerTick, tickRate));
     }
 

@@ -103,8 +103,9 @@ public class GameProcessManager : MonoBehaviour
     {        
         DOTween.KillAll(false);
         
-        // Reloads at once without a transition, and unlike LoadNextLevel it does not reset the
-        // time scale.
+        // Reloads at once without a transition. Like LoadNextLevel it resets the time scale, since
+        // a restart after a loss would otherwise load with time still frozen.
+        Time.timeScale = 1;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
     private void OnEnable()

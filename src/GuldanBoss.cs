@@ -32,6 +32,8 @@ public class GuldanBoss : MonoBehaviour, IDamageable
     public int enemiesToSpawnCount = 5;
     public float spawnRadius = 5f;
     public float indicatorShrinkTime = 1.2f;
+    // Indicators that have not spawned their enemy yet; the shield holds while any are pending.
+    [HideInInspector] public int pendingSpawns;
 
     [Header("Death & Victory Settings")]
     [SerializeField] private GameObject deathExplosionPrefab; // Suyun yok olma efekti
@@ -221,6 +223,7 @@ public class GuldanBoss : MonoBehaviour, IDamageable
 
     public void RegisterSpawnedEnemy(BaseEnemy enemy)
     {
+        pendingSpawns--;
         activeSpawnedEnemies.Add(enemy);
     }
 
@@ -229,9 +232,9 @@ public class GuldanBoss : MonoBehaviour, IDamageable
         // Öncelikle yok edilmiş veya ölmüş kayıtları listeden uçur
         activeSpawnedEnemies.RemoveAll(item => item == null || item.isDead);
 
-        // With nothing registered this is true, so the shield can drop before any indicator has
-        // finished.
-        return activeSpawnedEnemies.Count == 0;
+        // Indicators still pending count as alive, so the shield cannot drop before they have
+        // spawned their enemies.
+        return pendingSpawns <= 0 && activeSpawnedEnemies.Count == 0;
     }
 
     public void Heal(float healValue)

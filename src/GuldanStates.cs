@@ -76,8 +76,8 @@ public class GuldanSpawnState : BaseGuldanState
             SpawnOneIndicator();
         }
 
-        // Indicators have not spawned enemies yet, so the shield phase relies on them registering
-        // later.
+        // Indicators have not spawned enemies yet; each one counts as pending until it has, so the
+        // shield holds through the wait.
         boss.SwitchState(new GuldanShieldedState(boss));
     }
 
@@ -89,6 +89,7 @@ public class GuldanSpawnState : BaseGuldanState
 
         // Indicator'a doğrudan düşman prefab'ı veriyoruz.
         GameObject indicator = LeanPool.Spawn(boss.spawnIndicatorPrefab, spawnPos, Quaternion.identity);
+        boss.pendingSpawns++;
         // enemyPrefabs must not be empty or indexing fails.
         GameObject randomEnemy = boss.enemyPrefabs[Random.Range(0, boss.enemyPrefabs.Count)];
 

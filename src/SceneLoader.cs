@@ -64,8 +64,8 @@ public class SceneLoader : MonoBehaviour
             return;
         }
 
-        // Starts with every piece off-screen: bottom ones moved down and top ones moved down as
-        // well, e.g. 1200 units below their resting point.
+        // Starts with every piece off-screen: bottom ones moved down and top ones moved up, e.g.
+        // 1200 units away from their resting point.
         SetupInitialState();
     }
 
@@ -93,7 +93,7 @@ public class SceneLoader : MonoBehaviour
             for (int i = 0; i < set.bottomObjects.Count; i++)
                 set.bottomObjects[i].anchoredPosition = set.bottomInitialPos[i] + Vector2.down * offScreenDistance;
             for (int i = 0; i < set.topObjects.Count; i++)
-                set.topObjects[i].anchoredPosition = set.topInitialPos[i] + Vector2.up * -offScreenDistance;
+                set.topObjects[i].anchoredPosition = set.topInitialPos[i] + Vector2.up * offScreenDistance;
         }
     }
 
@@ -159,9 +159,9 @@ public class SceneLoader : MonoBehaviour
 
         for (int i = 0; i < activeSet.topObjects.Count; i++)
         {
-            // Top pieces leave downward as well, back to where SetupInitialState put them, so the
-            // next transition starts from the same spot.
-            Vector2 exitPos = activeSet.topInitialPos[i] + Vector2.up * -offScreenDistance;
+            // Top pieces leave upward, back to where SetupInitialState put them, so the next
+            // transition starts from the same spot.
+            Vector2 exitPos = activeSet.topInitialPos[i] + Vector2.up * offScreenDistance;
             sOut.Join(activeSet.topObjects[i].DOAnchorPos(exitPos, transitionDuration)
                 .SetEase(easeOut).SetDelay(Random.Range(0f, maxRandomDelay)));
         }

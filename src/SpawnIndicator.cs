@@ -33,12 +33,9 @@ public class SpawnIndicator : MonoBehaviour
 
         // Boss'a kimin hayatta olduğunu bilmesi için kaydediyoruz
         BaseEnemy spawnedEnemy = spawnedGO.GetComponent<BaseEnemy>();
-        // Prefabs without BaseEnemy still spawn but are never counted, so they cannot hold the
-        // shield up.
-        if (spawnedEnemy != null)
-        {
-            bossRef.RegisterSpawnedEnemy(spawnedEnemy);
-        }
+        // Registered even without BaseEnemy, so the boss stops counting this indicator as pending;
+        // the null is pruned as dead at once, so such prefabs cannot hold the shield up.
+        bossRef.RegisterSpawnedEnemy(spawnedEnemy);
 
         LeanPool.Despawn(gameObject);
     }

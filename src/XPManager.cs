@@ -98,8 +98,8 @@ public class XPManager : MonoBehaviour
     {
         RuntimeManager.PlayOneShot("event:/SFX/InGameSFX/Player/P_LvlUp");
         xPData.currentLvl++;
-        // The threshold grows geometrically, e.g. 100, then 150, then 225.
-        xPData.XpToLvlUp *= 1.5f;
+        // The threshold grows geometrically by levelUpModifier, e.g. 100, 150, then 225 at 1.5.
+        xPData.XpToLvlUp *= xPData.levelUpModifier;
         xPData.currentXp = 0;
 
         UpdateText();
