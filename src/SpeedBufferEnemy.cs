@@ -22,7 +22,8 @@ public class SpeedBufferEnemy : BaseEnemy
         base.Update();
 
         // Логика баффа — выносим в отдельный метод для порядка
-        UpdateBuffArea();
+        // A dead buffer buffs no more, or its death animation would speed its neighbours up again.
+        if (!isDead) UpdateBuffArea();
     }
 
     private void UpdateBuffArea()
