@@ -68,10 +68,13 @@ public static class Program
 
     private static GameObject Find(string name) => Engine.SceneObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
+    /// <summary>A canvas group faded out to nothing hides what it holds.</summary>
+    private static bool Visible(Transform t) => t == null || (t.GetComponent<CanvasGroup>()?.alpha ?? 1f) > 0f && Visible(t.parent);
+
     /// <summary>Prints the screen: the scene, texts, bars and every damageable thing.</summary>
     public static void Look()
     {
-        var shown = Engine.SceneObjects.Where(g => g.activeInHierarchy).ToList();
+        var shown = Engine.SceneObjects.Where(g => g.activeInHierarchy && Visible(g.transform)).ToList();
         Console.WriteLine("scene " + SceneManager.GetActiveScene().buildIndex + (Time.timeScale == 0 ? " (paused)" : ""));
         foreach (GameObject g in shown)
         {

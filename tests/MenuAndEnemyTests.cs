@@ -246,7 +246,6 @@ public class MenuAndEnemyTests : Play
 
         var second = Spawn(Scenes.KamikazePrefab, -8, 4);
         var neighbour = Spawn(Scenes.EnemyPrefab, -8, 3);
-        Engine.Step();
         Kill(second);
         Assert.Equal(85, Scenes.Portal.currentHealth);
         Assert.False(neighbour.Agent.enabled);
