@@ -15,6 +15,7 @@ public static class Program
     public static void Main()
     {
         Scenes.Boot();
+        Engine.Step();
         Console.WriteLine(Help);
         string line;
         while ((line = Console.ReadLine()) != null) Do(line);
