@@ -55,6 +55,14 @@ public class WeaponAndProgressTests : Play
             foreach (BaseEnemy e in Living()) Tap(e.transform.position.x, e.transform.position.y + dy);
     }
 
+    // A weak enemy at 3, 0 killed with one tap, its soul collected into the portal over the given wait.
+    static void Harvest(float seconds)
+    {
+        Foe(3, 0, 10);
+        Tap(3, 0);
+        Do("wait " + seconds.ToString(CultureInfo.InvariantCulture));
+    }
+
     static string Text(string name) => Find(name).GetComponent<TMP_Text>().text;
 
     [Fact]
@@ -185,9 +193,7 @@ public class WeaponAndProgressTests : Play
         Assert.True(((Vector2)soul.transform.position).magnitude < 0.1f);
         Assert.Contains("bar XPBar: 0.50", Do("look"));
 
-        Foe(3, 0, 10);
-        Tap(3, 0);
-        Do("wait 1");
+        Harvest(1);
         Assert.Equal(1, Scenes.Xp.currentLvl);
         Assert.Equal(20, Scenes.Xp.XpToLvlUp);
         Assert.Contains("text LevelText: \"Level 1\"", Do("look"));
@@ -198,9 +204,7 @@ public class WeaponAndProgressTests : Play
     {
         Arena("Sword");
         Scenes.Pool.upgradeDatas = Ups(UpgradeType.CritUnlock, UpgradeType.SwordDamage, UpgradeType.PortalHeal);
-        Foe(3, 0, 10);
-        Tap(3, 0);
-        Do("wait 2");
+        Harvest(2);
         Assert.Contains("scene 1 (paused)", Do("look"));
         var titles = Enumerable.Range(1, 3).Select(i => Text("Card" + i + "Title")).ToList();
         Assert.Equal(new[] { "Critical Hits", "Mend the Portal", "Sharper Blade" }, titles.OrderBy(t => t));
@@ -325,17 +329,13 @@ public class WeaponAndProgressTests : Play
         Arena("Sword");
         Assert.Contains("text LevelText: \"Lvl: 0\"", Do("look"));
         Scenes.Xp.XpToLvlUp = 6;
-        Foe(3, 0, 10);
-        Tap(3, 0);
-        Do("wait 1");
+        Harvest(1);
         Assert.Equal(0, Scenes.Xp.currentLvl);
         Assert.Equal(5, Scenes.Xp.currentXp);
         Assert.Equal(1f, Time.timeScale);
 
         Scenes.Xp.lvlTextToken = "WAVE_INFO";
-        Foe(3, 0, 10);
-        Tap(3, 0);
-        Do("wait 1");
+        Harvest(1);
         Assert.Equal(1, Scenes.Xp.currentLvl);
         Assert.Equal(0, Scenes.Xp.currentXp);
         Assert.Contains("text LevelText: \"Wave {0} of {1} 1\"", Do("look"));

@@ -14,7 +14,6 @@ namespace UnityEngine.InputSystem
 
         public readonly string name;
         public bool enabled { get; private set; }
-        public bool IsPressed() => pressed;
         private bool pressed;
 
         public event Action<CallbackContext> started;

@@ -11,9 +11,6 @@ public struct Vector2
     public static Vector2 one => new(1, 1);
     public static Vector2 up => new(0, 1);
     public static Vector2 down => new(0, -1);
-    public static Vector2 left => new(-1, 0);
-    public static Vector2 right => new(1, 0);
-    public float sqrMagnitude => x * x + y * y;
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
     public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
@@ -42,10 +39,7 @@ public struct Vector3
     public static Vector3 one => new(1, 1, 1);
     public static Vector3 up => new(0, 1, 0);
     public static Vector3 down => new(0, -1, 0);
-    public static Vector3 left => new(-1, 0, 0);
     public static Vector3 right => new(1, 0, 0);
-    public static Vector3 forward => new(0, 0, 1);
-    public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -58,9 +52,7 @@ public struct Vector3
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public override bool Equals(object o) => o is Vector3 v && this == v;
     public override int GetHashCode() => HashCode.Combine(x, y, z);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 }
@@ -129,13 +121,10 @@ public struct Quaternion
 
 public static class Mathf
 {
-    public const float PI = (float)Math.PI;
     public const float Infinity = float.PositiveInfinity;
-    public const float Deg2Rad = PI / 180f;
-    public const float Rad2Deg = 180f / PI;
-    public const float Epsilon = float.Epsilon;
+    public const float Deg2Rad = (float)Math.PI / 180f;
+    public const float Rad2Deg = 180f / (float)Math.PI;
     public static float Abs(float f) => Math.Abs(f);
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
@@ -144,21 +133,10 @@ public static class Mathf
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-    public static float Exp(float p) => (float)Math.Exp(p);
-    public static float Floor(float f) => (float)Math.Floor(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static int RoundToInt(float f) => (int)Math.Round(f); // half to even
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-    public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-    public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
-    public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 }
 
 public struct Color
@@ -167,7 +145,6 @@ public struct Color
     public Color(float r, float g, float b) : this(r, g, b, 1f) { }
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new(1, 1, 1);
-    public static Color black => new(0, 0, 0);
     public static Color red => new(1, 0, 0);
     public static Color green => new(0, 1, 0);
     public static Color blue => new(0, 0, 1);
@@ -175,8 +152,7 @@ public struct Color
     public static Color yellow => new(1, 0.92f, 0.016f);
     public static Color gray => new(0.5f, 0.5f, 0.5f);
     public static Color clear => new(0, 0, 0, 0);
-    public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
-    public static Color LerpUnclamped(Color x, Color y, float t) => new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
+    public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
     public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
     public static bool operator !=(Color x, Color y) => !(x == y);
     public override bool Equals(object o) => o is Color c && this == c;
@@ -190,7 +166,6 @@ public static class Random
     public static void InitState(int seed) => rng = new System.Random(seed);
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
     public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-    public static float value => (float)rng.NextDouble();
     public static Vector2 insideUnitCircle { get { double t = rng.NextDouble() * 2 * Math.PI, r = Math.Sqrt(rng.NextDouble()); return new((float)(Math.Cos(t) * r), (float)(Math.Sin(t) * r)); } }
 }
 

@@ -12,7 +12,7 @@ namespace UnityEngine
         public int pixelHeight = 1080;
 
         /// <summary>The first active camera tagged MainCamera.</summary>
-        public static Camera main => Engine.components.OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && !c.destroyed && c.gameObject.Live && c.CompareTag("MainCamera"));
+        public static Camera main => Engine.components.OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && !c.destroyed && c.gameObject.Live && c.tag == "MainCamera");
 
         private float UnitsPerPixel => 2f * orthographicSize / pixelHeight;
 
