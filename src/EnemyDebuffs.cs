@@ -130,12 +130,14 @@ public class EnemyDebuffs : MonoBehaviour
         activeDebuffsCount++;
         UpdateColor(stunColor);
         stunPS.gameObject.SetActive(true);
-        enemy.Agent.isStopped = true;        
+        // The agent is switched off, as the knockbacks do: BaseEnemy.CheckAttackRange would undo
+        // isStopped on the next frame, and an agent that is off neither walks nor strikes.
+        enemy.Agent.enabled = false;        
         yield return new WaitForSeconds(dur);       
-        // A dead enemy's agent stays stopped so it does not resume moving when the stun ends.
+        // A dead enemy's agent stays off so it does not resume moving when the stun ends.
         if (!enemy.isDead)
         {
-            enemy.Agent.isStopped = false;
+            enemy.Agent.enabled = true;
         }       
         activeDebuffsCount--;
         CheckAndResetColor();

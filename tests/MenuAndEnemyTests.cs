@@ -239,7 +239,6 @@ public class MenuAndEnemyTests : Play
         Engine.Step();
         Assert.True(Vector2.Distance(Find("Sword").transform.position, new Vector2(3, 3)) > 5);
         Assert.False(behind.Agent.enabled);
-        Assert.True(behind.Agent.isStopped);
         Do("wait 0.45");
         Assert.InRange(behind.transform.position.x, 4.5f, 4.9f);
         Assert.True(behind.Agent.enabled && !behind.Agent.isStopped);
@@ -293,6 +292,7 @@ public class MenuAndEnemyTests : Play
         Do("click Restart", "wait 0.1");
         Assert.Equal((1, 1f), (SceneIndex, Time.timeScale));
         Assert.Null(Find("LosePanel"));
+        Assert.Equal(100f, Scenes.Portal.currentHealth);
         var enemy = Spawn(Scenes.EnemyPrefab, 8, 4);
         Do("wait 0.5");
         Assert.True(enemy.transform.position.x < 7.5f);

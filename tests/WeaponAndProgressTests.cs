@@ -160,16 +160,19 @@ public class WeaponAndProgressTests : Play
     public void DebuffsTintShowParticlesSlowAndDisarmThenEndWhiteEvenAfterASecondBleed()
     {
         Arena("Sword");
-        BaseEnemy enemy = Foe(3, 0, speed: 3);
+        BaseEnemy enemy = Foe(4.5f, 0, speed: 3);
         Unlock(Scenes.Abilities.bleed, Scenes.Abilities.freeze, Scenes.Abilities.stun, Scenes.Abilities.curse);
         Do("wait 0.5");
         Tap(3, 0);
-        // Stun's stop is not checked: BaseEnemy.Update un-stops a walking enemy the next frame (see report).
+        Vector3 stunned = enemy.transform.position;
         Assert.Equal(new[] { "BleedFx", "FreezeFx", "StunFx", "CurseFx" }, Fx(enemy));
         Assert.NotEqual(Color.white, Tint(enemy));
         Assert.Equal(1.5f, enemy.Agent.speed);
         Assert.Equal(0, enemy.Damage);
-        Do("wait 1");
+        Do("wait 0.3");
+        Assert.Equal(stunned, enemy.transform.position);
+        Do("wait 0.7");
+        Assert.NotEqual(stunned, enemy.transform.position);
         Tap(3, 0);
         Do("wait 5");
         Assert.Empty(Fx(enemy));
