@@ -60,7 +60,7 @@ public class CrossbowArrow : MonoBehaviour
 
             bool isCrit = false;
             float finalDamage = damage;
-            if (abilities.crit.isUnlocked && UnityEngine.Random.Range(0, 100) <= abilities.crit.chance)
+            if (abilities.crit.isUnlocked && UnityEngine.Random.Range(0, 100) < abilities.crit.chance)
             {
                 finalDamage *= abilities.crit.power;
                 isCrit = true;
@@ -94,16 +94,16 @@ public class CrossbowArrow : MonoBehaviour
         // One roll is shared by all debuffs, with no charged multiplier.
         int roll = UnityEngine.Random.Range(0, 100);
 
-        if (abilities.bleed.isUnlocked && roll <= abilities.bleed.chance)
+        if (abilities.bleed.isUnlocked && roll < abilities.bleed.chance)
             debuffController.ApplyBleed(abilities.bleed.duration, abilities.bleed.power, abilities.bleed.tickRate);
 
-        if (abilities.freeze.isUnlocked && roll <= abilities.freeze.chance)
+        if (abilities.freeze.isUnlocked && roll < abilities.freeze.chance)
             debuffController.ApplyFreeze(abilities.freeze.duration, abilities.freeze.power);
 
-        if (abilities.stun.isUnlocked && roll <= abilities.stun.chance)
+        if (abilities.stun.isUnlocked && roll < abilities.stun.chance)
             debuffController.ApplyStun(abilities.stun.duration);
 
-        if (abilities.curse.isUnlocked && roll <= abilities.curse.chance)
+        if (abilities.curse.isUnlocked && roll < abilities.curse.chance)
             debuffController.ApplyCurse(abilities.curse.duration);
     }
     private void ApplyKnockback(BaseEnemy enemy)

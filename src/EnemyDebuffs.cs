@@ -28,6 +28,7 @@ public class EnemyDebuffs : MonoBehaviour
 
     private Coroutine bleedCoroutine;
     private int activeDebuffsCount = 0;
+    private int activeFreezesCount = 0;
 
     private void Awake()
     {
@@ -71,8 +72,9 @@ public class EnemyDebuffs : MonoBehaviour
     }
 
     /// <summary>
-    /// Freeze, stun and curse are not tracked, so repeated calls run side by side and the first one
-    /// to end restores speed, movement or damage for all of them.
+    /// Stun and curse are not tracked, so repeated calls run side by side and the first one to end
+    /// restores movement or damage for both. Freezes are counted, and speed returns when the last
+    /// one ends.
     /// </summary>
     public void ApplyFreeze(float duration, float slowPower) => StartCoroutine(FreezeRoutine(duration, slowPower));
     public void ApplyStun(float duration) => StartCoroutine(StunRoutine(duration));
@@ -113,13 +115,14 @@ public class EnemyDebuffs : MonoBehaviour
         activeDebuffsCount++;
         UpdateColor(freezeColor);
         freezePs.gameObject.SetActive(true);
+        activeFreezesCount++;
         // slowPower is a fraction of base speed: 0.3 gives 70% speed, 1 stops the enemy, and
         // values above 1 give a negative speed.
         enemy.Agent.speed = baseSpeed * (1 - power);
 
         yield return new WaitForSeconds(dur);
 
-        enemy.Agent.speed = baseSpeed;
+        if (--activeFreezesCount == 0) enemy.Agent.speed = baseSpeed;
         activeDebuffsCount--;
         CheckAndResetColor();
         freezePs.gameObject.SetActive(false);

@@ -47,6 +47,12 @@ public class GameProcessManager : MonoBehaviour
     }
     void PausePressed(InputAction.CallbackContext context)
     {
+        // Pressed again while its panel shows, the key resumes the game.
+        if (pausePanel.activeSelf)
+        {
+            UnPause();
+            return;
+        }
         Pause();
         pausePanel.SetActive(true);
     }

@@ -250,7 +250,7 @@ public class HammerCombat : MonoBehaviour
                 bool isCrit = false;
                 float finalDamage = baseDamage * multiplier;
                 // The roll is an integer from 0 to 99, compared against chance as a percentage.
-                if (abilities.crit.isUnlocked && Random.Range(0, 100) <= abilities.crit.chance)
+                if (abilities.crit.isUnlocked && Random.Range(0, 100) < abilities.crit.chance)
                 {
                     finalDamage *= abilities.crit.power;
                     isCrit = true;
@@ -295,13 +295,13 @@ public class HammerCombat : MonoBehaviour
         int roll = Random.Range(0, 100);
         float debuffMult = isCharged ? weaponSettings.chargedDebuffChanceMultiplier : 1f;
 
-        if (abilities.bleed.isUnlocked && roll <= abilities.bleed.chance * debuffMult)
+        if (abilities.bleed.isUnlocked && roll < abilities.bleed.chance * debuffMult)
             debuffController.ApplyBleed(abilities.bleed.duration, abilities.bleed.power, abilities.bleed.tickRate);
-        if (abilities.freeze.isUnlocked && roll <= abilities.freeze.chance * debuffMult)
+        if (abilities.freeze.isUnlocked && roll < abilities.freeze.chance * debuffMult)
             debuffController.ApplyFreeze(abilities.freeze.duration, abilities.freeze.power);
-        if (abilities.stun.isUnlocked && roll <= abilities.stun.chance * debuffMult)
+        if (abilities.stun.isUnlocked && roll < abilities.stun.chance * debuffMult)
             debuffController.ApplyStun(abilities.stun.duration * (isCharged ? 1.5f : 1f));
-        if (abilities.curse.isUnlocked && roll <= abilities.curse.chance * debuffMult)
+        if (abilities.curse.isUnlocked && roll < abilities.curse.chance * debuffMult)
             debuffController.ApplyCurse(abilities.curse.duration);
     }
 

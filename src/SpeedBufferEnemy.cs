@@ -49,8 +49,9 @@ public class SpeedBufferEnemy : BaseEnemy
                 if (!buffedAgents.ContainsKey(agent))
                 {
                     float originalSpeed = agent.speed;
-                    // Сохраняем то, что было
-                    buffedAgents.Add(agent, originalSpeed);
+                    // The enemy's own Speed is saved, since an overlapping buffer may already have
+                    // raised the current one.
+                    buffedAgents.Add(agent, agent.GetComponent<BaseEnemy>().Speed);
                     // Ускоряем
                     agent.speed = originalSpeed * speedMultiplier;
                 }

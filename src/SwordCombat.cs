@@ -106,7 +106,7 @@ public class SwordCombat : MonoBehaviour
                 bool isCrit = false;
                 float finalDamage = swordData.damage;
                 // The roll is an integer from 0 to 99, compared against chance as a percentage.
-                if (abilities.crit.isUnlocked && Random.Range(0, 100) <= abilities.crit.chance)
+                if (abilities.crit.isUnlocked && Random.Range(0, 100) < abilities.crit.chance)
                 {
                     finalDamage *= abilities.crit.power;
                     isCrit = true;
@@ -125,13 +125,13 @@ public class SwordCombat : MonoBehaviour
         // One roll is shared by all debuffs, as with the hammer's normal hit.
         int roll = Random.Range(0, 100);
 
-        if (abilities.bleed.isUnlocked && roll <= abilities.bleed.chance)
+        if (abilities.bleed.isUnlocked && roll < abilities.bleed.chance)
             debuffController.ApplyBleed(abilities.bleed.duration, abilities.bleed.power, abilities.bleed.tickRate);
-        if (abilities.freeze.isUnlocked && roll <= abilities.freeze.chance)
+        if (abilities.freeze.isUnlocked && roll < abilities.freeze.chance)
             debuffController.ApplyFreeze(abilities.freeze.duration, abilities.freeze.power);
-        if (abilities.stun.isUnlocked && roll <= abilities.stun.chance)
+        if (abilities.stun.isUnlocked && roll < abilities.stun.chance)
             debuffController.ApplyStun(abilities.stun.duration);
-        if (abilities.curse.isUnlocked && roll <= abilities.curse.chance)
+        if (abilities.curse.isUnlocked && roll < abilities.curse.chance)
             debuffController.ApplyCurse(abilities.curse.duration);
     }
 

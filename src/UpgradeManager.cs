@@ -234,9 +234,9 @@ public class UpgradeManager : MonoBehaviour
 
         s.Join(panelGroup.DOFade(0, animationDuration));
         s.SetUpdate(true);
-        // Unpauses only after the close animation finishes, so play resumes once the panel is
-        // gone.
-        s.OnComplete(()=>GameProcessManager.Instance.UnPause());
+        // Hides the panel and unpauses only after the close animation finishes, so play resumes
+        // once the panel is gone.
+        s.OnComplete(()=>{ upgradePanel.SetActive(false); GameProcessManager.Instance.UnPause(); });
     }
 
     private System.Collections.Generic.List<UpgradeData> GetRandomUpgrades(int count)

@@ -222,7 +222,11 @@ public class MenuAndEnemyTests : Play
         near.transform.position = buffer.transform.position + Vector3.up;
         Engine.Step();
         Assert.Equal(4.5f, near.Agent.speed);
+        var second = Spawn(Scenes.BufferPrefab, 8, 3);
+        Engine.Step();
+        Assert.Equal(6.75f, near.Agent.speed);
         Kill(buffer);
+        Kill(second);
         Do("wait 1");
         Assert.Equal(3f, near.Agent.speed);
     }
@@ -265,6 +269,9 @@ public class MenuAndEnemyTests : Play
         Assert.Null(Find("PausePanel"));
         Assert.NotEqual(at, enemy.transform.position);
         Assert.True(Find("Sword").GetComponent<SwordMovement>().enabled);
+        Do("press Pause", "release Pause", "press Pause", "release Pause");
+        Assert.Null(Find("PausePanel"));
+        Assert.Equal(1, Time.timeScale);
 
         Assert.Contains("loaded scene 1", Do("press Pause", "release Pause", "click Restart", "wait 0.1"));
         Assert.Equal(1, Time.timeScale);

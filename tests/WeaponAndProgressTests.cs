@@ -224,6 +224,7 @@ public class WeaponAndProgressTests : Play
         Assert.Equal(Ups(UpgradeType.SwordDamage, UpgradeType.PortalHeal, UpgradeType.CritChance, UpgradeType.CritPower), Scenes.Pool.upgradeDatas);
         Assert.Equal(1f, Time.timeScale);
         Assert.DoesNotContain("(paused)", Do("look"));
+        Assert.Null(Find("UpgradePanel"));
     }
 
     [Fact]
