@@ -1,6 +1,6 @@
 /// <summary>
-/// The player's weapon. Melee, the sword, must stay first: StaminaManager compares the type with 0
-/// for the weapon whose stamina regenerates and whose bar fades.
+/// The player's weapon. Melee is the sword, the weapon whose stamina regenerates and whose bar
+/// fades.
 /// </summary>
 public enum CurrentWeaponType
 {

@@ -57,7 +57,7 @@ public class StaminaManager : MonoBehaviour
         }
         // 2. Если НЕ атакуем — восстанавливаем
         // Проверяем !isConsuming, чтобы не было конфликта в одном кадре
-        if (currentWeapon.weaponType == 0 && !isConsuming)
+        if (currentWeapon.weaponType == CurrentWeaponType.Melee && !isConsuming)
         {
             RegenerateStamina();
         }
@@ -112,7 +112,7 @@ public class StaminaManager : MonoBehaviour
         }
 
         // Обновляем плавное исчезновение UI
-        if (currentWeapon.weaponType == 0)
+        if (currentWeapon.weaponType == CurrentWeaponType.Melee)
         {
             bool isFull = staminaSettings.currentStamina >= staminaSettings.maxStamina;
             if (isFull && uiGroup.alpha > 0)
