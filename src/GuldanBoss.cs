@@ -142,8 +142,7 @@ public class GuldanBoss : MonoBehaviour, IDamageable
         // 1. Ölüm Patlaması (Efekt)
         if (deathExplosionPrefab != null)
         {
-            GameObject expl = Instantiate(deathExplosionPrefab, transform.position, Quaternion.identity);
-            ParticleSystem ps = expl.GetComponent<ParticleSystem>();
+            Instantiate(deathExplosionPrefab, transform.position, Quaternion.identity);
         }
 
         // 2. Dissolve (Erime) ve Küçülme Animasyonu

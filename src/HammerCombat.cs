@@ -268,7 +268,7 @@ public class HammerCombat : MonoBehaviour
                         enemy.Agent.enabled = false;
                         Vector3 dir = col.transform.position - transform.position;
                         Vector2 dir2D = dir.normalized;
-                        col.transform.DOMove((Vector3)((Vector2)col.transform.position + dir2D * weaponSettings.knockbackForce), 0.2f)
+                        col.transform.DOMove((Vector2)col.transform.position + dir2D * weaponSettings.knockbackForce, 0.2f)
                            .OnComplete(() => { if (enemy != null && !enemy.isDead) enemy.Agent.enabled = true; });
                     }
                 }

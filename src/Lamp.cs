@@ -26,7 +26,7 @@ public class Lamp:MonoBehaviour,IDamageable
     {
         isDead = true;
         // The burst is spawned before Destroy so it outlives the lamp.
-        Instantiate(deathPS, transform.position,Quaternion.Euler(0,0,00));
+        Instantiate(deathPS, transform.position,Quaternion.identity);
         // The flash is killed so its completion does not reach the destroyed renderer.
         spriteRenderer.material.DOKill();
         Destroy(gameObject);

@@ -48,12 +48,11 @@ public class SpeedBufferEnemy : BaseEnemy
                 // Если создание еще не баффнуто — применяем ускорение
                 if (!buffedAgents.ContainsKey(agent))
                 {
-                    float originalSpeed = agent.speed;
                     // The enemy's own Speed is saved, since an overlapping buffer may already have
                     // raised the current one.
                     buffedAgents.Add(agent, agent.GetComponent<BaseEnemy>().Speed);
                     // Ускоряем
-                    agent.speed = originalSpeed * speedMultiplier;
+                    agent.speed *= speedMultiplier;
                 }
             }
         }

@@ -141,8 +141,8 @@ public class UpgradeManager : MonoBehaviour
             case UpgradeType.HammerSpeed:
                 // Multiplies by value/100, so a value of 90 makes attacks take 90% as long; a
                 // value above 100 makes them slower.
-                hammerData.chargedAttackDuration *= (1 * (data.value / 100));
-                hammerData.normalAttackDuration *= (1 * (data.value / 100));
+                hammerData.chargedAttackDuration *= data.value / 100;
+                hammerData.normalAttackDuration *= data.value / 100;
                 break;
             case UpgradeType.ArrowSpeed:
                 crossbowData.arrowSpeed += data.value;
