@@ -61,20 +61,20 @@ public class KamikazeEnemy : BaseEnemy
         }
 
         // 3. УДАР ПО ПРИЦЕЛУ
-        SwordMovement cursor = Object.FindFirstObjectByType<SwordMovement>();
+        SwordMovement swordCursor = Object.FindFirstObjectByType<SwordMovement>();
         // Either movement type may be the active weapon; each one found gets the same push away
         // from the blast.
-        HammerMovement cursor1 = Object.FindFirstObjectByType<HammerMovement>();
+        HammerMovement hammerCursor = Object.FindFirstObjectByType<HammerMovement>();
 
-        if (cursor != null)
+        if (swordCursor != null)
         {
-            Vector2 cursorDir = (cursor.transform.position - transform.position).normalized;
-            cursor.ApplyCursorKnockback(cursorDir, cursorKnockbackForce);
+            Vector2 cursorDir = (swordCursor.transform.position - transform.position).normalized;
+            swordCursor.ApplyCursorKnockback(cursorDir, cursorKnockbackForce);
         }
-        if (cursor1 != null)
+        if (hammerCursor != null)
         {
-            Vector2 cursorDir = (cursor1.transform.position - transform.position).normalized;
-            cursor1.ApplyCursorKnockback(cursorDir, cursorKnockbackForce);
+            Vector2 cursorDir = (hammerCursor.transform.position - transform.position).normalized;
+            hammerCursor.ApplyCursorKnockback(cursorDir, cursorKnockbackForce);
         }
         // 4. ЭФФЕКТ ДЛЯ ВРАГОВ (Стан + Отталкивание)
         PushNearbyEnemies();
